@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using AppServer;
-using KBiActemBD;
 using Xunit;
 
 // Each test opens a server on a port it found free: run one at a time so that no other test takes it.
