@@ -97,8 +97,8 @@ namespace AppServer
         {
             Print("AS_GetRecords", ProviderName, Count, Options, CommandText, Params, OwnerData);
             List<object> rows = Rows(ProviderName);
-            IEnumerable<object> sent = Count == -1 ? rows : rows.Take(Count);
-            RecsOut = sent.Count();
+            List<object> sent = rows.Take(Count == -1 ? rows.Count : Count).ToList();
+            RecsOut = sent.Count;
             return string.Join("\n", sent);
         }
 
