@@ -86,13 +86,6 @@ namespace KBiActemBD.Tests
             Assert.Equal("", error);
         }
 
-        private void Apply(string provider, object row)
-        {
-            int errorCount;
-            object ownerData = "";
-            Server.AS_ApplyUpdates(provider, row, 0, out errorCount, ref ownerData);
-        }
-
         [Fact]
         public void AS_GetRecords_ReturnsAtMostCountRows()
         {

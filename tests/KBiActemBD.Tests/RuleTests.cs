@@ -98,10 +98,9 @@ namespace KBiActemBD.Tests
         [Fact]
         public void AS_GetRecords_NormalisesCommandTextAndParamsAndClearsParams()
         {
-            int errorCount;
             int recsOut;
             object ownerData = "";
-            Server.AS_ApplyUpdates("P", "r1", 0, out errorCount, ref ownerData);
+            Apply("P", "r1");
             object parameters = DBNull.Value;
             Server.AS_GetRecords("P", -1, out recsOut, 0, null, ref parameters, ref ownerData);
             Assert.Equal("", parameters);

@@ -33,6 +33,13 @@ namespace KBiActemBD.Tests
             return Server.ProgramLogin(new object[] { user, password }, out dataOut, out error);
         }
 
+        protected void Apply(string provider, object row)
+        {
+            int errorCount;
+            object ownerData = "";
+            Server.AS_ApplyUpdates(provider, row, 0, out errorCount, ref ownerData);
+        }
+
         /// <summary>
         /// Closes the server and opens a new one on the same port, which drops the client's session.
         /// </summary>
