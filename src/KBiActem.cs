@@ -50,9 +50,10 @@ namespace KBiActemBD
         #region IAppServer methods
 
         /// <summary>
-        /// Forwards to the server. On a communication or timeout failure it reconnects, logs in
-        /// again and retries once. A second failure inside the catch is not wrapped and reaches the
-        /// caller as the raw WCF exception.
+        /// Forwards to the server. On a communication failure it reconnects, logs in again and
+        /// retries once. A second failure inside the catch is not wrapped and reaches the caller as
+        /// the raw WCF exception. On a timeout the server may already have applied the delta, so it
+        /// reconnects and logs in again but raises the timeout instead of sending the delta twice.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -84,12 +85,7 @@ namespace KBiActemBD
             catch (TimeoutException ex2)
             {
                 InicializaServer();
-                result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null)
-                {
-                    return DBNull.Value;
-                }
-                return result;
+                throw new COMException(ex2.GetType().FullName + this.Message);
             }
             catch (Exception ex4)
             {
@@ -542,8 +538,10 @@ namespace KBiActemBD
         }
 
         /// <summary>
-        /// The retry paths recast pDataIN and call again after a fresh login. Like the other
-        /// retries, a second failure escapes without being wrapped as a COMException.
+        /// The communication-failure path recasts pDataIN and calls again after a fresh login. Like
+        /// the other retries, a second failure escapes without being wrapped as a COMException. On
+        /// a timeout the server may already have run the statement, so it logs in again but raises
+        /// the timeout instead of running the statement twice.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -572,10 +570,7 @@ namespace KBiActemBD
             catch (TimeoutException exc)
             {
                 InicializaServer();
-                object[] pData1 = (object[])(pDataIN);
-                retorn = com.EjecutarSQL(pData1, out pData, out pStError);
-                pDataOUT = pData;
-                return retorn;
+                throw new COMException(exc.GetType().FullName + "  " + this.Message);
             }
             catch (Exception exc)
             {

@@ -32,22 +32,35 @@ namespace KBiActemBD.Tests
             }
         }
 
-        // On Mono's WCF the first call over a dropped session fails with a TimeoutException, which
-        // these three calls answer by reconnecting.
-        [Theory]
-        [InlineData("AS_ApplyUpdates")]
-        [InlineData("AS_GetRecords")]
-        [InlineData("EjecutarSQL")]
-        public void DroppedSession_IsRebuiltWithTheStoredLoginAndTheCallRetried(string operation)
+        private void RestartWithProviderP()
         {
             Restart();
             object ownerData = "";
             int errorCount;
             Host.Service.AS_ApplyUpdates("P", "r0", 0, out errorCount, ref ownerData);
             Host.Service.Received.Clear();
-            CallThatReconnects(operation);
+        }
+
+        // On Mono's WCF the first call over a dropped session fails with a TimeoutException, which
+        // AS_GetRecords, AS_ApplyUpdates and EjecutarSQL answer by reconnecting.
+        [Fact]
+        public void DroppedSession_IsRebuiltWithTheStoredLoginAndTheCallRetried()
+        {
+            RestartWithProviderP();
+            CallThatReconnects("AS_GetRecords");
             Assert.Equal("ProgramLogin {\"ana\", \"clave\"}", Host.Service.Received[0]);
-            Assert.StartsWith(operation, Host.Service.Received[1]);
+            Assert.StartsWith("AS_GetRecords", Host.Service.Received[1]);
+        }
+
+        // The server may have applied an update before the timeout: it is reported, not sent again.
+        [Theory]
+        [InlineData("AS_ApplyUpdates")]
+        [InlineData("EjecutarSQL")]
+        public void TimedOutUpdate_IsNotSentAgainAfterTheReconnect(string operation)
+        {
+            RestartWithProviderP();
+            Assert.Throws<COMException>(() => CallThatReconnects(operation));
+            Assert.Equal(new[] { "ProgramLogin {\"ana\", \"clave\"}" }, Host.Service.Received);
         }
 
         [Fact]
