@@ -321,6 +321,12 @@ namespace KBiActemBD
             g_valueA = valueA;
             g_valueB = valueB;
             ServiceWrapper<ServiceReference.IKBiActemWCF> serviceWrapper = (new ServiceWrapper<ServiceReference.IKBiActemWCF>(valueA, valueB));
+            // The channel it replaces, faulted when a reconnect calls this, is aborted to release its
+            // session and connection.
+            if (this.com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             this.com = serviceWrapper.Channel;
         }
 
