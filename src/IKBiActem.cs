@@ -15,7 +15,7 @@ namespace KBiActemBD
         /// <summary>
         /// Must be called before any other member, since it creates the channel the rest use.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

@@ -40,8 +40,8 @@ namespace KBiActemBD
         /// Endpoint arguments from the last Set_Appserver call, reused by InicializaServer to build
         /// a new channel.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         /// <summary>
         /// Session-timeout text shown to the user instead of the underlying transport message.
         /// </summary>
@@ -301,7 +301,7 @@ namespace KBiActemBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_host, g_port);
             // ProgramLogin swallows communication and timeout errors and returns 0. So a login
             // that cannot reach the server does not throw here, and the caller's retry then runs
             // on the new channel.
@@ -316,11 +316,11 @@ namespace KBiActemBD
         /// Stores the endpoint arguments before building the channel, so a later reconnect uses the
         /// same values even if this build throws.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            ServiceWrapper<ServiceReference.IKBiActemWCF> serviceWrapper = (new ServiceWrapper<ServiceReference.IKBiActemWCF>(valueA, valueB));
+            g_host = host;
+            g_port = port;
+            ServiceWrapper<ServiceReference.IKBiActemWCF> serviceWrapper = (new ServiceWrapper<ServiceReference.IKBiActemWCF>(host, port));
             // The channel it replaces, faulted when a reconnect calls this, is aborted to release its
             // session and connection.
             if (this.com != null)
