@@ -72,7 +72,7 @@ namespace KBiActemBD
             {
                 throw new COMException(ex3.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -132,14 +132,14 @@ namespace KBiActemBD
             {
                 throw new COMException(ex3.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 result = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref array, ref OwnerData);
                 Params = "";
                 return result;
             }
-            catch (TimeoutException ex2)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 result = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref array, ref OwnerData);
@@ -177,7 +177,7 @@ namespace KBiActemBD
             {
                 throw new COMException(ex3.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_DataRequest(ProviderName, array);
@@ -202,7 +202,7 @@ namespace KBiActemBD
             {
                 throw new COMException(ex3.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_GetProviderNames();
@@ -227,7 +227,7 @@ namespace KBiActemBD
             {
                 throw new COMException(ex3.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_GetParams(ProviderName, ref OwnerData);
@@ -252,7 +252,7 @@ namespace KBiActemBD
             {
                 throw new COMException(ex3.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -565,7 +565,7 @@ namespace KBiActemBD
             {
                 throw new COMException(exc.Message);
             }
-            catch (CommunicationException exc)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object[] pData1 = (object[])(pDataIN);
