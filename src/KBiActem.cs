@@ -105,12 +105,12 @@ namespace KBiActemBD
             }
             // DBNull becomes "" and then falls into the single-element branch. For example, DBNull
             // yields { "" } and a scalar 5 yields { 5 }.
-            if ((Params is DBNull))
+            if (Params is DBNull)
             {
                 Params = "";
             }
             object[] array;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 array = (object[])Params;
             }
@@ -320,7 +320,7 @@ namespace KBiActemBD
         {
             g_host = host;
             g_port = port;
-            ServiceWrapper<ServiceReference.IKBiActemWCF> serviceWrapper = (new ServiceWrapper<ServiceReference.IKBiActemWCF>(host, port));
+            ServiceWrapper<ServiceReference.IKBiActemWCF> serviceWrapper = new ServiceWrapper<ServiceReference.IKBiActemWCF>(host, port);
             // The channel it replaces, faulted when a reconnect calls this, is aborted to release its
             // session and connection.
             if (this.com != null)
@@ -340,11 +340,9 @@ namespace KBiActemBD
             try
             {
                 g_data_in = p_data_in;
-                object[] array = (object[])p_data_in;
                 object[] array2;
-                int num = this.com.ProgramLogin(array, out array2, out p_txtError);
+                result = this.com.ProgramLogin((object[])p_data_in, out array2, out p_txtError);
                 p_data_out = array2;
-                result = num;
             }
             catch (FaultException ex3)
             {
@@ -377,7 +375,7 @@ namespace KBiActemBD
         public int Generic(object pDataIN, out object pDataOUT)
         {
             object[] array;
-            if ((pDataIN is DBNull))
+            if (pDataIN is DBNull)
             {
                 array = new object[1];
                 array[0] = "";
@@ -390,9 +388,8 @@ namespace KBiActemBD
             try
             {
                 object[] array2;
-                int num = this.com.Generic(array, out array2);
+                result = this.com.Generic(array, out array2);
                 pDataOUT = array2;
-                result = num;
             }
             catch (FaultException ex3)
             {
@@ -468,9 +465,8 @@ namespace KBiActemBD
         {
             try
             {
-                object[] pArr = (object[])(pArrPrograma);
                 object[] pData;
-                com.BuscarPathProgramaArreglo(pArr, pStParams, pStTipUsua, pStCodUsua, out pData);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pData);
                 pDataOUT = pData;
             }
             catch (FaultException exc)
@@ -495,9 +491,7 @@ namespace KBiActemBD
         {
             try
             {
-                object[] pData = (object[])(pDataIN);
-                int ret = com.GenerarRMT(pData);
-                return ret;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException exc)
             {
@@ -521,8 +515,7 @@ namespace KBiActemBD
         {
             try
             {
-                object[] pData = (object[])(pDataIN);
-                com.AsignaEmpresa(pData);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException exc)
             {
@@ -556,8 +549,7 @@ namespace KBiActemBD
 
             try
             {
-                object[] pData1 = (object[])(pDataIN);
-                retorn = com.EjecutarSQL(pData1, out pData, out pStError);
+                retorn = com.EjecutarSQL((object[])pDataIN, out pData, out pStError);
                 pDataOUT = pData;
                 return retorn;
             }
@@ -568,8 +560,7 @@ namespace KBiActemBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] pData1 = (object[])(pDataIN);
-                retorn = com.EjecutarSQL(pData1, out pData, out pStError);
+                retorn = com.EjecutarSQL((object[])pDataIN, out pData, out pStError);
                 pDataOUT = pData;
                 return retorn;
             }
