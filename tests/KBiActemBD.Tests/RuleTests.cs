@@ -5,7 +5,7 @@ using Xunit;
 namespace KBiActemBD.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on: faults, reconnects and how COM input is normalised.
+    /// The rules the calls rest on: faults, reconnects and how COM input is normalised.
     /// </summary>
     public class RuleTests : ServerTest
     {

@@ -5,9 +5,9 @@ using Xunit;
 namespace KBiActemBD.Tests
 {
     /// <summary>
-    /// One test for each job: the call goes through KBiActem to the stand-in server.
+    /// One test for each public call: it goes through KBiActem to the stand-in server.
     /// </summary>
-    public class JobTests : ServerTest
+    public class CallTests : ServerTest
     {
         [Fact]
         public void Set_Appserver_ConnectsToTheHostAndPort()
